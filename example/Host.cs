@@ -136,11 +136,12 @@ public static class Host
         }
         GameManager game = Get<GameManager>();
         SwitchForSACar car = Get<SwitchForSACar>();
+        SwapImage shift = Get<SwapImage>();
         string muted = string.Join(",", car.GetComponents<AudioSource>().Where(a => a.mute).Select(a => a.clip.name));
         return state + $" | fuel {game.fuelBar.localScale.x:0.00} end bar {game.fuelBarEndPanel.localScale.x:0.00}"
             + $" continue {(game.continueButton.interactable ? "on" : "off")}"
             + $" | {(car.isFlying ? "plane" : "car")} gravity {(Get<Rigidbody>().useGravity ? "on" : "off")} muted: {(muted == "" ? "-" : muted)}"
-            + $" | hud {(Get<SwapImage>().gameObject.activeInHierarchy ? "shown" : "hidden")}"
-            + $" | shift {Get<SwapImage>().GetComponent<Image>().color}";
+            + $" | hud {(shift.gameObject.activeInHierarchy ? "shown" : "hidden")}"
+            + $" | shift {shift.GetComponent<Image>().color}";
     }
 }
