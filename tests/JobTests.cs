@@ -74,7 +74,7 @@ public class JobTests
         Do("drive 25", "button Jump");
         AssertPlane(true);
         Assert.True(car.wingsAnimator.GetBool("isFlyMode"));
-        Assert.True(Muted("JetEngine") && Muted("FlightWind"));
+        Assert.False(Muted("JetEngine") || Muted("FlightWind"));
         Do("button Jump");
         AssertPlane(false);
         Assert.False(car.wingsAnimator.GetBool("isFlyMode"));

@@ -98,7 +98,7 @@ namespace Custom
                 {
                     // Below 20 units per second or while braking, callOneTime stays set and the
                     // switch waits for a later frame. isFlying is set first so the audio call
-                    // below also reaches the jet and wind clips.
+                    // below keeps the jet and wind clips audible.
                     isFlying = true;
                     //Switch to Plane.
                     CarComponents(false);
@@ -136,8 +136,8 @@ namespace Custom
             {
                 aeroplaneController.enabled = state;
                 aeroplaneUserControl2Axis.enabled = state;
-                // Mute follows the plane state: entering plane mode mutes every source on the car,
-                // and leaving it unmutes them.
+                // Mute follows the plane state: entering plane mode mutes every source on the car
+                // but the jet and wind clips, and leaving it unmutes them.
                 AudioManager(state, true);
                 aeroplaneAudio.enabled = state;
             }
@@ -163,7 +163,7 @@ namespace Custom
             }
 
             // In flight, menu calls touch only the JetEngine and FlightWind clips, so the car
-            // sounds stay muted.
+            // sounds stay muted; the forced call unmutes these two.
             if (isFlying)
             {
                 AudioSource[] audios = GetComponents<AudioSource>();
@@ -171,7 +171,7 @@ namespace Custom
                 {
                     if (audio.clip.name == "JetEngine" || audio.clip.name == "FlightWind")
                     {
-                        audio.mute = mute;
+                        audio.mute = mute && !bothConditions;
                     }
                 }
 
@@ -180,7 +180,7 @@ namespace Custom
                 {
                     if (audio.clip.name == "JetEngine" || audio.clip.name == "FlightWind")
                     {
-                        audio.mute = mute;
+                        audio.mute = mute && !bothConditions;
                     }
                 }
             }
