@@ -20,7 +20,7 @@ public class GameManager : MonoBehaviour {
     public Button continueButton;
     public string BundleId;
     public float showAdTime;
-    float temp;
+    float fuelCapacity;
     bool resetTimer;
     bool fuelEnded;
     Custom.SwitchForSACar switchForSACar;
@@ -40,7 +40,7 @@ public class GameManager : MonoBehaviour {
 
        
 
-        temp = showAdTime;
+        fuelCapacity = showAdTime;
         resetTimer = false;
         backPressed = false;
         pausePressed = false;
@@ -96,7 +96,7 @@ public class GameManager : MonoBehaviour {
             if (resetTimer)
             {
                 timer = showAdTime;
-                temp = showAdTime;
+                fuelCapacity = showAdTime;
                 resetTimer = false;
             }
             FuelBar(fuelBar);
@@ -104,13 +104,13 @@ public class GameManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Scale is timer / temp, e.g. 40 / 80 gives a half bar.
+    /// Scale is timer / fuelCapacity, e.g. 40 / 80 gives a half bar.
     /// </summary>
     void FuelBar (RectTransform fuelBar)
     {
         if (fuelBar.localScale.x >= -0.1f)
         {
-            fuelBar.localScale = new Vector3(timer / temp, 1, 1);
+            fuelBar.localScale = new Vector3(timer / fuelCapacity, 1, 1);
         }
 
         if (fuelBar.localScale.x <= 0)
@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour {
 
         // Refills at 80 per real second while time is frozen, so with showAdTime 80 the tank fills
         // in about one second.
-        if (timer <= temp)
+        if (timer <= fuelCapacity)
         {
             timer += Time.unscaledDeltaTime * 80;
         }
