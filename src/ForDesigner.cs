@@ -9,7 +9,7 @@ public class ForDesigner : MonoBehaviour {
 
     bool isDisable;
     public GameObject[] thingsToDisable;
-    float T;
+    float hiddenTime;
     public float reEnableTime = 3;
 
     // Use this for initialization
@@ -23,8 +23,8 @@ public class ForDesigner : MonoBehaviour {
         if (isDisable)
         {
             // Unscaled, because timeScale is 0 while hidden.
-            T = T + Time.unscaledDeltaTime;
-            if (T >= reEnableTime)
+            hiddenTime = hiddenTime + Time.unscaledDeltaTime;
+            if (hiddenTime >= reEnableTime)
             {
                 Disable();
             }
@@ -45,7 +45,7 @@ public class ForDesigner : MonoBehaviour {
 
         if (isDisable)
         {
-            T = 0;
+            hiddenTime = 0;
             Time.timeScale = 0;
             AudioListener.pause = true;
         }
